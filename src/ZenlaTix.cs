@@ -2008,7 +2008,7 @@ namespace ZenlaTix
 		{
 			string b;
 			FileStream fs = new FileStream(srcFile, FileMode.Open);
-			byte[] toEncode = new byte[(int)fs.Length + 1];
+			byte[] toEncode = new byte[(int)fs.Length];
 			fs.Read(toEncode, 0, (int)(fs.Length));
 			fs.Close();
 			b = EncodeByte(toEncode);
@@ -2181,6 +2181,7 @@ namespace ZenlaTix
 				if (!(tropLoin && base64))
 				{
 					txtInputFile.Text = monFichier;
+					txtOutputFile.Text = mesCH;
 					ListBox1.Items.Add("Traitement de : " + My.MyProject.Computer.FileSystem.GetFileInfo(monFichier).Name);
 					ListBox1.Refresh();
 					Application.DoEvents();

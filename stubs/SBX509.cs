@@ -34,47 +34,54 @@ namespace SBX509
 
 	public class TElX509Certificate
 	{
+		internal const int InvalidData = 0x2101;
 		internal X509Certificate Certificate;
 		internal AsymmetricKeyParameter PrivateKey;
 
 		public TName IssuerName { get { return new TName(Certificate.IssuerDN); } }
 		public TName SubjectName { get { return new TName(Certificate.SubjectDN); } }
 
-		public void LoadFromBuffer(byte[] buffer)
+		public int LoadFromBuffer(byte[] buffer)
 		{
-			Certificate = new X509CertificateParser().ReadCertificate(buffer);
+			return Load(() => Certificate = new X509CertificateParser().ReadCertificate(buffer));
 		}
 
 		// The certificate, and its key when the PEM holds one (encrypted or not).
-		public void LoadFromBufferPEM(byte[] buffer, string password)
+		public int LoadFromBufferPEM(byte[] buffer, string password)
 		{
-			foreach (object item in ReadPem(buffer, password))
-			{
-				if (item is X509Certificate cert)
-					Certificate = cert;
-				else
+			return Load(() => {
+				foreach (object item in ReadPem(buffer, password))
+				{
+					if (item is X509Certificate cert)
+						Certificate = cert;
+					else
+						PrivateKey = KeyOf(item) ?? PrivateKey;
+				}
+			});
+		}
+
+		public int LoadFromBufferPFX(byte[] buffer, string password)
+		{
+			return Load(() => {
+				Pkcs12Store store = new Pkcs12StoreBuilder().Build();
+				store.Load(new MemoryStream(buffer), password.ToCharArray());
+				string alias = store.Aliases.FirstOrDefault(store.IsKeyEntry) ?? store.Aliases.First();
+				Certificate = store.GetCertificate(alias).Certificate;
+				PrivateKey = store.GetKey(alias)?.Key;
+			});
+		}
+
+		public int LoadKeyFromBuffer(byte[] buffer)
+		{
+			return Load(() => PrivateKey = PrivateKeyFactory.CreateKey(buffer));
+		}
+
+		public int LoadKeyFromBufferPEM(byte[] buffer, string password)
+		{
+			return Load(() => {
+				foreach (object item in ReadPem(buffer, password))
 					PrivateKey = KeyOf(item) ?? PrivateKey;
-			}
-		}
-
-		public void LoadFromBufferPFX(byte[] buffer, string password)
-		{
-			Pkcs12Store store = new Pkcs12StoreBuilder().Build();
-			store.Load(new MemoryStream(buffer), password.ToCharArray());
-			string alias = store.Aliases.FirstOrDefault(store.IsKeyEntry) ?? store.Aliases.First();
-			Certificate = store.GetCertificate(alias).Certificate;
-			PrivateKey = store.GetKey(alias)?.Key;
-		}
-
-		public void LoadKeyFromBuffer(byte[] buffer)
-		{
-			PrivateKey = PrivateKeyFactory.CreateKey(buffer);
-		}
-
-		public void LoadKeyFromBufferPEM(byte[] buffer, string password)
-		{
-			foreach (object item in ReadPem(buffer, password))
-				PrivateKey = KeyOf(item) ?? PrivateKey;
+			});
 		}
 
 		// size is the length of the key's PKCS#8 encoding (0 without a key); the key is copied when buffer can hold it.
@@ -84,6 +91,20 @@ namespace SBX509
 			size = encoded.Length;
 			if (buffer != null && buffer.Length >= size)
 				Array.Copy(encoded, buffer, size);
+		}
+
+		// 0 when loaded; data that is not such a certificate or key (or a wrong password) gives its own code.
+		static int Load(Action load)
+		{
+			try
+			{
+				load();
+				return 0;
+			}
+			catch (Exception)
+			{
+				return InvalidData;
+			}
 		}
 
 		static System.Collections.Generic.IEnumerable<object> ReadPem(byte[] buffer, string password)

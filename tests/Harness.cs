@@ -12,6 +12,8 @@ using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
 using Org.BouncyCastle.Crypto.Operators;
 using Org.BouncyCastle.Math;
+using Org.BouncyCastle.OpenSsl;
+using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.Utilities.Collections;
 using Org.BouncyCastle.X509;
@@ -37,7 +39,8 @@ namespace ZenlaTix.Tests
 		}
 	}
 
-	// Answers the modal dialogs that the code under test opens, one step a dialog, from a timer on its thread.
+	// Answers the modal dialogs that the code under test opens, one step a dialog, from a timer on its thread;
+	// a dialog past the steps is cancelled.
 	public sealed class Answers : IDisposable
 	{
 		public static readonly List<string> Messages = new List<string>();
@@ -51,13 +54,24 @@ namespace ZenlaTix.Tests
 			Messages.Clear();
 			timer.Tick += (s, e) => {
 				Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-				if (dialog != null && dialog != answered && this.steps.Count > 0)
+				if (dialog != null && dialog != answered)
 				{
 					answered = dialog;
-					this.steps.Dequeue()(dialog);
+					dialog.VisibleChanged += Hidden;
+					(this.steps.Count > 0 ? this.steps.Dequeue() : Cancel)(dialog);
 				}
 			};
 			timer.Start();
+		}
+
+		// Mono shows a file dialog again in the same window: once hidden, it counts as a new dialog.
+		void Hidden(object sender, EventArgs e)
+		{
+			if (!((Form)sender).Visible)
+			{
+				((Form)sender).VisibleChanged -= Hidden;
+				answered = null;
+			}
 		}
 
 		public void Dispose()
@@ -71,6 +85,11 @@ namespace ZenlaTix.Tests
 			Messages.Add(text);
 			Console.WriteLine("MESSAGE " + text);
 			box.DialogResult = DialogResult.OK;
+		}
+
+		public static void Cancel(Form dialog)
+		{
+			dialog.DialogResult = DialogResult.Cancel;
 		}
 
 		public static Action<Form> Password(string password)
@@ -127,6 +146,43 @@ namespace ZenlaTix.Tests
 		public static string Envelope(byte[] pdf, byte[] second)
 		{
 			return "<?xml version=\"1.0\"?><Envelope><Data>" + Convert.ToBase64String(pdf) + "</Data>\n<Data>" + Convert.ToBase64String(second) + "</Data>\n</Envelope>";
+		}
+
+		public static void Operation(ZenlaTix form, short operationType)
+		{
+			typeof(ZenlaTix).GetField("OperationType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, operationType);
+		}
+
+		public static string Pfx(string dir, TElX509Certificate cert, string password)
+		{
+			Pkcs12Store store = new Pkcs12StoreBuilder().Build();
+			store.SetKeyEntry("cert", new AsymmetricKeyEntry(cert.PrivateKey), new[] { new X509CertificateEntry(cert.Certificate) });
+			string path = Path.Combine(dir, cert.SubjectName.CommonName + ".pfx");
+			using (FileStream file = System.IO.File.Create(path))
+				store.Save(file, password.ToCharArray(), new SecureRandom());
+			return path;
+		}
+
+		// PEM of the object; a key is encrypted with the password.
+		public static string Pem(string dir, string name, object item, string password = null)
+		{
+			StringWriter text = new StringWriter();
+			PemWriter writer = new PemWriter(text);
+			if (password == null)
+				writer.WriteObject(item);
+			else
+				writer.WriteObject(new MiscPemGenerator(item, "DES-EDE3-CBC", password.ToCharArray(), new SecureRandom()));
+			writer.Writer.Flush();
+			string path = Path.Combine(dir, name);
+			System.IO.File.WriteAllText(path, text.ToString());
+			return path;
+		}
+
+		// Adds a certificate through its handler, the dialogs answered by the steps.
+		public static void AddCertificate(ZenlaTix form, params Action<Form>[] steps)
+		{
+			using (new Answers(steps))
+				Click(form.cmdAddCertificate);
 		}
 
 		// A click on a button, through the handler that the form wired to it (the form is not shown: its Load reads the command line).

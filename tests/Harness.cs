@@ -34,7 +34,7 @@ namespace ZenlaTix.Tests
 			SBUtils.__Global.Licensed = true;
 			global::ZenlaTix.ZenlaTix form = My.MyProject.Forms.ZenlaTix;
 			form.FormClosed += (s, e) => Console.WriteLine("RESULT " + form.label5.Text + "\n" + form.txtResult.Text + "\nLOG " + string.Join("|", form.ListBox1.Items.Cast<object>()));
-			using (new Answers(Answers.Message, Answers.Message))
+			using (new Answers(Answers.Message))
 				global::ZenlaTix.ZenlaTix.Main();
 		}
 	}

@@ -231,7 +231,10 @@ namespace SBMessages
 				TElX509Certificate holder = Known().FirstOrDefault(c => c.PrivateKey != null
 					&& c.Certificate.IssuerDN.Equivalent(id.Issuer) && c.Certificate.SerialNumber.Equals(id.SerialNumber.Value));
 				if (holder != null)
+				{
 					key = Algorithms.Rsa(false, holder.PrivateKey, info.EncryptedKey.GetOctets());
+					break;
+				}
 			}
 			if (key == null)
 				return Codes.NoKey;

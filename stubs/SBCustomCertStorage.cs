@@ -1,5 +1,6 @@
 // Stand-in for the cryptography library's SBCustomCertStorage namespace: a list of certificates.
 using System.Collections.Generic;
+using System.Linq;
 using SBX509;
 
 namespace SBCustomCertStorage
@@ -9,6 +10,9 @@ namespace SBCustomCertStorage
 		internal readonly List<TElX509Certificate> List = new List<TElX509Certificate>();
 
 		public int Count { get { return List.Count; } }
+
+		// The certificates that hold one: a failed load, or a key loaded alone, leaves an empty one, which every operation passes over.
+		internal IEnumerable<TElX509Certificate> Loaded { get { return List.Where(c => c.Certificate != null); } }
 
 		public TElX509Certificate get_Certificates(int index)
 		{

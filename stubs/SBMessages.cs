@@ -76,10 +76,10 @@ namespace SBMessages
 			outSize = 0;
 			if (!SBUtils.__Global.Licensed)
 				return Codes.Unlicensed;
-			if (CertStorage == null || CertStorage.Count == 0)
+			if (CertStorage == null || !CertStorage.Loaded.Any())
 				return Codes.NoCertificate;
 			CmsEnvelopedDataGenerator generator = new CmsEnvelopedDataGenerator();
-			foreach (TElX509Certificate cert in CertStorage.List)
+			foreach (TElX509Certificate cert in CertStorage.Loaded)
 				generator.AddKeyTransRecipient(cert.Certificate);
 			CmsProcessableByteArray content = new CmsProcessableByteArray(inBuffer);
 			DerObjectIdentifier oid = new DerObjectIdentifier(Algorithms.Ciphers[Algorithm]);
@@ -109,7 +109,7 @@ namespace SBMessages
 		// SignedData by each certificate that holds a key, their certificates included.
 		byte[] SignWithKeys(byte[] content, bool detached)
 		{
-			List<TElX509Certificate> signers = CertStorage == null ? new List<TElX509Certificate>() : CertStorage.List.Where(c => c.PrivateKey != null).ToList();
+			List<TElX509Certificate> signers = CertStorage == null ? new List<TElX509Certificate>() : CertStorage.Loaded.Where(c => c.PrivateKey != null).ToList();
 			if (signers.Count == 0)
 				return null;
 			CmsSignedDataGenerator generator = new CmsSignedDataGenerator();
@@ -122,11 +122,11 @@ namespace SBMessages
 		// AuthenticatedData: a fresh MAC key sent to each recipient, the MAC taken over the attributes that hold the content's digest.
 		byte[] Authenticate(byte[] content)
 		{
-			if (RecipientCerts == null || RecipientCerts.Count == 0)
+			if (RecipientCerts == null || !RecipientCerts.Loaded.Any())
 				return null;
 			byte[] key = SecureRandom.GetNextBytes(new SecureRandom(), 20);
 			Asn1EncodableVector recipients = new Asn1EncodableVector();
-			foreach (TElX509Certificate cert in RecipientCerts.List)
+			foreach (TElX509Certificate cert in RecipientCerts.Loaded)
 			{
 				IssuerAndSerialNumber id = new IssuerAndSerialNumber(cert.Certificate.IssuerDN, cert.Certificate.SerialNumber);
 				byte[] wrapped = Algorithms.Rsa(true, cert.Certificate.GetPublicKey(), key);
@@ -180,7 +180,7 @@ namespace SBMessages
 
 		IEnumerable<TElX509Certificate> Known()
 		{
-			return CertStorage == null ? Certificates.List : Certificates.List.Concat(CertStorage.List);
+			return CertStorage == null ? Certificates.List : Certificates.List.Concat(CertStorage.Loaded);
 		}
 
 		int VerifySignatures(CmsSignedData signed, out byte[] content)

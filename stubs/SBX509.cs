@@ -11,6 +11,7 @@ using Org.BouncyCastle.X509;
 
 namespace SBX509
 {
+	// A certificate that holds nothing has empty names.
 	public class TName
 	{
 		public string Country { get; }
@@ -28,7 +29,7 @@ namespace SBX509
 
 		static string Value(X509Name name, Org.BouncyCastle.Asn1.DerObjectIdentifier oid)
 		{
-			return name.GetValueList(oid).FirstOrDefault() ?? "";
+			return name?.GetValueList(oid).FirstOrDefault() ?? "";
 		}
 	}
 
@@ -38,8 +39,8 @@ namespace SBX509
 		internal X509Certificate Certificate;
 		internal AsymmetricKeyParameter PrivateKey;
 
-		public TName IssuerName { get { return new TName(Certificate.IssuerDN); } }
-		public TName SubjectName { get { return new TName(Certificate.SubjectDN); } }
+		public TName IssuerName { get { return new TName(Certificate?.IssuerDN); } }
+		public TName SubjectName { get { return new TName(Certificate?.SubjectDN); } }
 
 		public int LoadFromBuffer(byte[] buffer)
 		{

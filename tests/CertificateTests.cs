@@ -7,7 +7,7 @@ namespace ZenlaTix.Tests
 {
 	public class CertificateTests
 	{
-		const short OPERATION_SIGNING = 1, OPERATION_ENVELOPPE = 2;
+		const short OPERATION_ENCRYPTION = 0, OPERATION_SIGNING = 1, OPERATION_ENVELOPPE = 2;
 		readonly string dir = Fixtures.NewFolder();
 
 		[Fact]
@@ -34,6 +34,35 @@ namespace ZenlaTix.Tests
 				form.lstCertificates.SelectedIndex = 0;
 				Fixtures.Click(form.cmdRemoveSertificate);
 				Assert.Equal(new[] { "Porteur PEM" }, form.lstCertificates.Items.Cast<string>());
+			}
+		}
+
+		[Fact]
+		public void ACertificateThatFailedToLoadIsListedEmptyAndPassedOver()
+		{
+			var holder = Fixtures.NewCertificate("Destinataire");
+			string pfx = Fixtures.Pfx(dir, holder, "pfx"), input = Path.Combine(dir, "doc.txt"), output = Path.Combine(dir, "doc.p7m");
+			File.WriteAllText(input, "contenu");
+			SBUtils.__Global.Licensed = true;
+			using (ZenlaTix form = My.MyProject.Forms.ZenlaTix)
+			{
+				Fixtures.Operation(form, OPERATION_ENCRYPTION);
+				Fixtures.AddCertificate(form, Answers.File(form.OpenDlg, pfx, 3), Answers.Password("faux"));
+				Fixtures.AddCertificate(form, Answers.File(form.OpenDlg, pfx, 3), Answers.Password("pfx"));
+				Assert.Equal(new[] { "", "Destinataire" }, form.lstCertificates.Items.Cast<string>());
+
+				form.txtInputFile.Text = input;
+				form.txtOutputFile.Text = output;
+				Fixtures.Click(form.cmdDoIt);
+				RecipientInformation recipient = new CmsEnvelopedData(File.ReadAllBytes(output)).GetRecipientInfos().GetRecipients().Single();
+				Assert.Equal("contenu", System.Text.Encoding.UTF8.GetString(recipient.GetContent(holder.PrivateKey)));
+
+				Fixtures.Operation(form, OPERATION_SIGNING);
+				Fixtures.Click(form.cmdDoIt);
+				Assert.Equal(1, new CmsSignedData(File.ReadAllBytes(output)).GetSignerInfos().Count);
+				form.optMAC.Checked = true;
+				Fixtures.Click(form.cmdDoIt);
+				Assert.Equal("The operation was completed successfully", form.label5.Text);
 			}
 		}
 

@@ -1297,7 +1297,8 @@ namespace ZenlaTix
 		private void cmdNext_Click(System.Object sender, System.EventArgs e)
 		{
 			OperationType = 3;
-			serialUnsign(@"Y:\Details\se\1");
+			if (My.MyProject.Computer.FileSystem.DirectoryExists(@"Y:\Details\se\1"))
+				serialUnsign(@"Y:\Details\se\1");
 		
 		}
 		
@@ -1480,7 +1481,7 @@ namespace ZenlaTix
 		{
 			SaveDlg.Title = "Select output file";
 			SaveDlg.Filter = "All files (*.*)|*.*";
-			OpenDlg.FileName = "";
+			SaveDlg.FileName = "";
 			
 			if (SaveDlg.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
 				txtOutputFile.Text = SaveDlg.FileName;
@@ -1696,7 +1697,7 @@ namespace ZenlaTix
 			string mesChainageXML, mesChainageSignP7S;
 			System.Text.StringBuilder text = new System.Text.StringBuilder();
 			filetemp.Text = txtInputFile.Text;
-			txtOutputFile.Text = Strings.Replace(txtInputFile.Text, ".X7S", ".XML", 1, -1, Constants.vbBinaryCompare);
+			txtOutputFile.Text = Strings.Replace(txtInputFile.Text, ".X7S", ".XML", 1, -1, Constants.vbTextCompare);
 			mesChainageXML = "";
 			mesChainageSignP7S = "";
 			mesChainageXML = txtOutputFile.Text;
@@ -1766,8 +1767,8 @@ namespace ZenlaTix
 				XmlReader xmlReader = XmlReader.Create(txtOutputFile.Text);
 				using (xmlReader)
 				{
-					FileStream outputStream = new FileStream(Strings.Replace(txtOutputFile.Text + ".pdf", ".XML", "", 1, -1, Constants.vbBinaryCompare), FileMode.OpenOrCreate, FileAccess.Write, FileShare.Write);
-					FileStream outputStreamYes = new FileStream(Strings.Replace(txtOutputFile.Text, ".XML", "", 1, -1, Constants.vbBinaryCompare), FileMode.OpenOrCreate, FileAccess.Write, FileShare.Write);
+					FileStream outputStream = new FileStream(Strings.Replace(txtOutputFile.Text + ".pdf", ".XML", "", 1, -1, Constants.vbBinaryCompare), FileMode.Create, FileAccess.Write, FileShare.Write);
+					FileStream outputStreamYes = new FileStream(Strings.Replace(txtOutputFile.Text, ".XML", "", 1, -1, Constants.vbBinaryCompare), FileMode.Create, FileAccess.Write, FileShare.Write);
 					xmlReader.ReadToFollowing("Data");
 					Console.WriteLine("\r\nReading Base64...");
 					var binWriter = new BinaryWriter(outputStream);
@@ -1778,7 +1779,8 @@ namespace ZenlaTix
 
 					outputStream.Close();
 
-					xmlReader.ReadToFollowing("Data");
+					if (!xmlReader.IsStartElement("Data"))
+						xmlReader.ReadToFollowing("Data");
 					Console.WriteLine("\r\nReading Base64...");
 					var binWriterYes = new BinaryWriter(outputStreamYes);
 					while ((nbRead = xmlReader.ReadElementContentAsBase64(b, 0, 50)) > 0)
@@ -1911,7 +1913,7 @@ namespace ZenlaTix
 			}
 			
 			//data in txtOutputFile
-			if (UNICODEcheck.Checked == true)
+			if (size == 0 && UNICODEcheck.Checked == true)
 			{
 				text.Append("\r\nConversion ASCII effectuée\r\n");
 				System.IO.File.Delete(txtOutputFile.Text + "_UNICODE");
@@ -2049,7 +2051,7 @@ namespace ZenlaTix
 			//si le fichier source est crypté, deviner le fichier de sortie
 			if (!(OperationType == OPERATION_ENVELOPPE))
 			{
-				txtOutputFile.Text = Strings.Replace(txtInputFile.Text, ".P7S", "", 1, -1, Constants.vbBinaryCompare);
+				txtOutputFile.Text = Strings.Replace(txtInputFile.Text, ".P7S", "", 1, -1, Constants.vbTextCompare);
 				txtOutputFile.Text = Strings.Replace(txtOutputFile.Text, "[1]", "", 1, -1, Constants.vbBinaryCompare);
 				txtOutputFile.Text = Strings.Replace(txtOutputFile.Text, "[2]", "", 1, -1, Constants.vbBinaryCompare);
 				txtOutputFile.Text = Strings.Replace(txtOutputFile.Text, "[3]", "", 1, -1, Constants.vbBinaryCompare);
@@ -2082,8 +2084,8 @@ namespace ZenlaTix
 			monFichier = FichierSource;
 			tropLoin = false;
 			base64 = false;
-			string mesChainageXML = Strings.Replace(monFichier, ".X7S", ".XML", 1, -1, Constants.vbBinaryCompare);
-			string mesChainage = Strings.Replace(monFichier, ".X7S", "", 1, -1, Constants.vbBinaryCompare);
+			string mesChainageXML = Strings.Replace(monFichier, ".X7S", ".XML", 1, -1, Constants.vbTextCompare);
+			string mesChainage = Strings.Replace(monFichier, ".X7S", "", 1, -1, Constants.vbTextCompare);
 			// nom fichier suffit à identifier fichier déjà traité
 			if (My.MyProject.Computer.FileSystem.FileExists(mesChainageXML))
 				tropLoin = true;
@@ -2127,7 +2129,7 @@ namespace ZenlaTix
 				tropLoin = false;
 				base64 = false;
 				mesCHXML = Strings.Replace(monFichier, "[1]", "", 1, -1, Constants.vbBinaryCompare);
-				mesCH = Strings.Replace(monFichier, ".P7S", "", 1, -1, Constants.vbBinaryCompare);
+				mesCH = Strings.Replace(monFichier, ".P7S", "", 1, -1, Constants.vbTextCompare);
 				if (My.MyProject.Computer.FileSystem.FileExists(mesCHXML))
 					tropLoin = true;
 				
@@ -2171,7 +2173,7 @@ namespace ZenlaTix
 				tropLoin = false;
 				base64 = false;
 				mesCHXML = Strings.Replace(monFichier, "[1]", "", 1, -1, Constants.vbBinaryCompare);
-				mesCH = Strings.Replace(monFichier, ".X7S", "", 1, -1, Constants.vbBinaryCompare);
+				mesCH = Strings.Replace(monFichier, ".X7S", "", 1, -1, Constants.vbTextCompare);
 				if (My.MyProject.Computer.FileSystem.FileExists(mesCHXML))
 					tropLoin = true;
 				

@@ -11,10 +11,10 @@ namespace ZenlaTix.Tests
 	{
 		static readonly byte[] Pdf = Encoding.ASCII.GetBytes("%PDF-1.4 test"), Second = { 1, 2, 3, 250 };
 
-		static string NewEnvelope(string dir)
+		static string NewEnvelope(string dir, string name = "DOC.X7S", string xml = null)
 		{
-			string path = Path.Combine(dir, "DOC.X7S");
-			File.WriteAllBytes(path, Fixtures.Signed(Encoding.UTF8.GetBytes(Fixtures.Envelope(Pdf, Second)), Fixtures.NewCertificate("Signataire"), CmsSignedGenerator.DigestSha256));
+			string path = Path.Combine(dir, name);
+			File.WriteAllBytes(path, Fixtures.Signed(Encoding.UTF8.GetBytes(xml ?? Fixtures.Envelope(Pdf, Second)), Fixtures.NewCertificate("Signataire"), CmsSignedGenerator.DigestSha256));
 			return path;
 		}
 
@@ -38,6 +38,14 @@ namespace ZenlaTix.Tests
 			Assert.Contains("Hash Algorithm: SHA256", output);
 			Assert.Contains("Subject: C=FR, L=Paris, O=Tests, CN=Signataire\r\nPrivate key is not available", output);
 			Assert.Contains("LOG Analyse fichier:" + path + "|Traitement de : DOC.X7S|terminé", output);
+
+			// A lowercase extension, and Data elements side by side: the source stays, both parts come out.
+			path = NewEnvelope(dir, "low.x7s", Fixtures.Envelope(Pdf, Second).Replace("\n", ""));
+			byte[] source = File.ReadAllBytes(path);
+			Fixtures.Run(dir, path);
+			Assert.Equal(source, File.ReadAllBytes(path));
+			Assert.Equal(Pdf, File.ReadAllBytes(Path.Combine(dir, "low.pdf")));
+			Assert.Equal(Second, File.ReadAllBytes(Path.Combine(dir, "low")));
 		}
 
 		[Fact]

@@ -22,14 +22,16 @@ namespace ZenlaTix.Tests
 			var signer = Fixtures.NewCertificate("Serie");
 			File.WriteAllText(Path.Combine(sub, "A[1].P7S"), Convert.ToBase64String(Fixtures.Signed(Encoding.Unicode.GetBytes("Relevé A"), signer, CmsSignedGenerator.DigestSha1)));
 			File.WriteAllText(Path.Combine(dir, "B.P7S"), Convert.ToBase64String(Fixtures.Signed(Encoding.Unicode.GetBytes("Relevé B"), signer, CmsSignedGenerator.DigestSha1)));
+			File.WriteAllText(Path.Combine(dir, "Z.P7S"), Convert.ToBase64String(Encoding.ASCII.GetBytes("pas signé")));
 			using (ZenlaTix form = My.MyProject.Forms.ZenlaTix)
 			{
 				form.serialUnsign(dir);
 				Assert.Equal("Relevé A" + Environment.NewLine, File.ReadAllText(Path.Combine(sub, "A")));
 				Assert.Equal("Relevé B" + Environment.NewLine, File.ReadAllText(Path.Combine(dir, "B")));
 				Assert.Equal(new[] { "A", "A[1].P7S" }, Directory.GetFiles(sub).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
-				Assert.Equal("2", form.total.Text);
-				Assert.Equal("2", form.compte.Text);
+				Assert.Equal(new[] { "B", "B.P7S", "Z.P7S" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal));
+				Assert.Equal("3", form.total.Text);
+				Assert.Equal("3", form.compte.Text);
 				Assert.Contains("Analyse répertoire : lot", form.ListBox1.Items.Cast<string>());
 
 				form.ListBox1.Items.Clear();

@@ -1296,7 +1296,7 @@ namespace ZenlaTix
 		
 		private void cmdNext_Click(System.Object sender, System.EventArgs e)
 		{
-			OperationType = 3;
+			OperationType = OPERATION_VERIFICATION;
 			if (My.MyProject.Computer.FileSystem.DirectoryExists(@"Y:\Details\se\1"))
 				serialUnsign(@"Y:\Details\se\1");
 		
@@ -1370,8 +1370,7 @@ namespace ZenlaTix
 				
 				
 				bool keyAdded = false;
-				int w = (OperationType == 2 || OperationType == 1) ? 1 : 0;
-				if (w != 0)
+				if (OperationType == OPERATION_ENVELOPPE || OperationType == OPERATION_SIGNING)
 				{
 					buf = new byte[1];
 					cert.SaveKeyToBuffer(ref buf, ref keyLen);

@@ -1320,7 +1320,7 @@ namespace ZenlaTix
 				try {
 					FileInfo fInfo = new FileInfo(OpenDlg.FileName);
 					
-					buf = new byte[(int)(fInfo.Length - 1 + 1)];
+					buf = new byte[fInfo.Length];
 					
 					inputStream = new FileStream(OpenDlg.FileName, FileMode.Open);
 					inputStream.Read(buf, 0, buf.Length);
@@ -1385,7 +1385,7 @@ namespace ZenlaTix
 							try {
 								FileInfo fInfo = new FileInfo(OpenDlg.FileName);
 								
-								buf = new byte[(int)(fInfo.Length - 1 + 1)];
+								buf = new byte[fInfo.Length];
 								inputStream = new FileStream(OpenDlg.FileName, FileMode.Open);
 								inputStream.Read(buf, 0, buf.Length);
 							}
@@ -1513,7 +1513,7 @@ namespace ZenlaTix
 			{
 				FileInfo fInfo = new FileInfo(filetemp.Text);
 				
-				byte[] buf = new byte[(int)(fInfo.Length - 1 + 1)];
+				byte[] buf = new byte[fInfo.Length];
 				
 				inputStream = new FileStream(filetemp.Text, FileMode.Open);
 				inputStream.Read(buf, 0, buf.Length);
@@ -1577,7 +1577,7 @@ namespace ZenlaTix
 			int size = 0;
 			byte[] result = null;
 			enc.Encrypt(buf, ref result, ref size);
-			result = new byte[(int)(size - 1 + 1)];
+			result = new byte[size];
 			
 			int res = enc.Encrypt(buf, ref result, ref size);
 			if (res == 0)
@@ -1669,7 +1669,7 @@ namespace ZenlaTix
 				signer.SignatureType = TSBMessageSignatureType.stMAC;
 			
 			signer.Sign(buf, ref result, ref size, false);
-            result = new byte[(int)(size - 1 + 1)];
+            result = new byte[size];
 			
 			int res = signer.Sign(buf, ref result, ref size, false);
 			if (res == 0)
@@ -1718,7 +1718,7 @@ namespace ZenlaTix
 			sizej = 0;
 			byte[] result = null;
 			v.Verify(bufSign, ref result, ref sizej);
-			result = new byte[(int)(sizej - 1 + 1)];
+			result = new byte[sizej];
 			size = v.Verify(bufSign, ref result, ref sizej);
 			
 			if (size == 0)
@@ -1872,7 +1872,7 @@ namespace ZenlaTix
 			int resultSize = 0;
 			byte[] result = null;
 			v.Verify(buf, ref result, ref resultSize);
-			result = new byte[(int)(resultSize - 1 + 1)];
+			result = new byte[resultSize];
 			
 			size = v.Verify(buf, ref result, ref resultSize);
 			if (size == 0)

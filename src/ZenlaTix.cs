@@ -1697,7 +1697,6 @@ namespace ZenlaTix
 			System.Text.StringBuilder text = new System.Text.StringBuilder();
 			filetemp.Text = txtInputFile.Text;
 			txtOutputFile.Text = Strings.Replace(txtInputFile.Text, ".X7S", ".XML", 1, -1, Constants.vbTextCompare);
-			mesChainageXML = "";
 			mesChainageSignP7S = "";
 			mesChainageXML = txtOutputFile.Text;
 			
@@ -1810,10 +1809,8 @@ namespace ZenlaTix
 			}
 		}
 		
-		private string GetAlgorithmName(int mAlgID)
+		private string GetAlgorithmName(int algID)
 		{
-			int algID = mAlgID;
-			
 			if (algID == ALGORITHM_CNT_3DES)
 				return "Triple DES";
 			else if (algID == ALGORITHM_CNT_RC4)
@@ -1948,8 +1945,7 @@ namespace ZenlaTix
 		//----------------------------------------------------------
 		public string Encode(string dec)
 		{
-			byte[] b = new byte[dec.Length + 1];
-			b = System.Text.Encoding.ASCII.GetBytes(dec);
+			byte[] b = System.Text.Encoding.ASCII.GetBytes(dec);
 			string enc = Convert.ToBase64String(b);
 			return enc;
 		}
@@ -2075,7 +2071,6 @@ namespace ZenlaTix
 		
 		public void openenveloppe(string dir)
 		{
-			string folderPath = dir;
 			ListBox1.Items.Add("Analyse fichier:" + FichierSource);
 			ListBox1.Refresh();
 			bool tropLoin, base64;
@@ -2106,20 +2101,18 @@ namespace ZenlaTix
 		}
 		
 		
-		public void serialUnsign(string dir)
+		public void serialUnsign(string folderPath)
 		{
-			string folderPath = dir;
 			ListBox1.Items.Add("Analyse rép:" + My.MyProject.Computer.FileSystem.GetDirectoryInfo(folderPath).Name);
 			ListBox1.Refresh();
 			string nomRep;
 			nomRep = folderPath;
 			total.Text = My.MyProject.Computer.FileSystem.GetFiles(folderPath, Microsoft.VisualBasic.FileIO.SearchOption.SearchAllSubDirectories, "*.P7S").Count.ToString();
 			bool tropLoin, base64;
-			string nomRepertoireFichier, mesCHXML, mesCH, monFichier;
+			string nomRepertoireFichier, mesCHXML, mesCH;
 			int c = 0;
-            foreach (var monFichier_loopVariable in My.MyProject.Computer.FileSystem.GetFiles(folderPath, Microsoft.VisualBasic.FileIO.SearchOption.SearchAllSubDirectories, "*.P7S"))
+            foreach (var monFichier in My.MyProject.Computer.FileSystem.GetFiles(folderPath, Microsoft.VisualBasic.FileIO.SearchOption.SearchAllSubDirectories, "*.P7S"))
 			{
-				monFichier = monFichier_loopVariable;
 				c += 1;
 				compte.Text = c.ToString();
 				nomRepertoireFichier = My.MyProject.Computer.FileSystem.GetFileInfo(monFichier).Directory.Name;
@@ -2150,20 +2143,18 @@ namespace ZenlaTix
 		}
 		
 		
-		public void serialUnenveloppe(string dir)
+		public void serialUnenveloppe(string folderPath)
 		{
-			string folderPath = dir;
 			ListBox1.Items.Add("Analyse rép:" + My.MyProject.Computer.FileSystem.GetDirectoryInfo(folderPath).Name);
 			ListBox1.Refresh();
 			string nomRep;
 			nomRep = folderPath;
 			total.Text = My.MyProject.Computer.FileSystem.GetFiles(folderPath, Microsoft.VisualBasic.FileIO.SearchOption.SearchAllSubDirectories, "*.X7S").Count.ToString();
 			bool tropLoin, base64;
-			string nomRepertoireFichier, mesCHXML, mesCH, monFichier;
+			string nomRepertoireFichier, mesCHXML, mesCH;
 			int c = 0;
-            foreach (var monFichier_loopVariable in My.MyProject.Computer.FileSystem.GetFiles(folderPath, Microsoft.VisualBasic.FileIO.SearchOption.SearchAllSubDirectories, "*.X7S"))
+            foreach (var monFichier in My.MyProject.Computer.FileSystem.GetFiles(folderPath, Microsoft.VisualBasic.FileIO.SearchOption.SearchAllSubDirectories, "*.X7S"))
 			{
-				monFichier = monFichier_loopVariable;
 				c += 1;
 				compte.Text = c.ToString();
 				nomRepertoireFichier = My.MyProject.Computer.FileSystem.GetFileInfo(monFichier).Directory.Name;

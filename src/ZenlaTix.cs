@@ -1692,7 +1692,7 @@ namespace ZenlaTix
 		
 		private void DoDecryption()
 		{
-			int size = 0, sizej;
+			int res = 0, resultSize;
 			string mesChainageXML, mesChainageSignP7S;
 			System.Text.StringBuilder text = new System.Text.StringBuilder();
 			filetemp.Text = txtInputFile.Text;
@@ -1714,15 +1714,15 @@ namespace ZenlaTix
 			
 			this.Cursor = Cursors.WaitCursor;
 			
-			sizej = 0;
+			resultSize = 0;
 			byte[] result = null;
-			v.Verify(bufSign, ref result, ref sizej);
-			result = new byte[sizej];
-			size = v.Verify(bufSign, ref result, ref sizej);
+			v.Verify(bufSign, ref result, ref resultSize);
+			result = new byte[resultSize];
+			res = v.Verify(bufSign, ref result, ref resultSize);
 			
-			if (size == 0)
+			if (res == 0)
 			{
-				WriteDestination(result, sizej);
+				WriteDestination(result, resultSize);
 				
 				label5.Text = "Résultat de la vérification:";
 				text.Append("Vérifié avec SUCCES !\r\n\r\n");
@@ -1753,11 +1753,11 @@ namespace ZenlaTix
 			}
 			else
 			{
-				label5.Text = "Verification a ECHOUE #" + size.ToString();
+				label5.Text = "Verification a ECHOUE #" + res.ToString();
 			}
 			
         
-			if (size == 0)
+			if (res == 0)
 			{
 				byte[] b = new byte[1000];
 				
@@ -1840,7 +1840,7 @@ namespace ZenlaTix
 		private void DoVerification()
 		{
 			byte[] buf;
-			int size = 0;
+			int res = 0;
 			string mesChainageSignP7S = "", mesChainageUNICODE = "";
 			var text = new System.Text.StringBuilder();
 			filetemp.Text = txtInputFile.Text;
@@ -1871,8 +1871,8 @@ namespace ZenlaTix
 			v.Verify(buf, ref result, ref resultSize);
 			result = new byte[resultSize];
 			
-			size = v.Verify(buf, ref result, ref resultSize);
-			if (size == 0)
+			res = v.Verify(buf, ref result, ref resultSize);
+			if (res == 0)
 			{
 				WriteDestination(result, resultSize);
 				
@@ -1905,11 +1905,11 @@ namespace ZenlaTix
 			}
 			else
 			{
-				label5.Text = "Verification a ECHOUE #" + size.ToString();
+				label5.Text = "Verification a ECHOUE #" + res.ToString();
 			}
 			
 			//data in txtOutputFile
-			if (size == 0 && UNICODEcheck.Checked == true)
+			if (res == 0 && UNICODEcheck.Checked == true)
 			{
 				text.Append("\r\nConversion ASCII effectuée\r\n");
 				System.IO.File.Delete(txtOutputFile.Text + "_UNICODE");

@@ -98,8 +98,10 @@ namespace ZenlaTix.Tests
 		}
 
 		// Picks a file in Mono's file dialog: its name and its filter, then Open.
+		// The dialog starts in the file's folder, not in the one that Mono remembers, which may be gone.
 		public static Action<Form> File(FileDialog dialog, string path, int filterIndex)
 		{
+			dialog.InitialDirectory = Path.GetDirectoryName(path);
 			return f => {
 				Control Field(string name) => (Control)typeof(FileDialog).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
 				((ComboBox)Field("fileTypeComboBox")).SelectedIndex = filterIndex - 1;
